@@ -1,0 +1,10 @@
+namespace Shride.Models
+{
+    public enum Gender
+    {
+        Unknown, 
+        Man, 
+        Woman, 
+        Other
+    }
+}

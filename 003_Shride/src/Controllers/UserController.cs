@@ -1,0 +1,59 @@
+using Microsoft.AspNetCore.Mvc;
+using Shride.Models;
+using Microsoft.AspNetCore.Authorization;
+
+namespace Shride.Controllers
+{
+    [Authorize]
+    public partial class UserController : Controller
+    {
+        private IRideRepository repository;
+        private IUserRepository uRepository;
+        public UserController(IRideRepository repo, IUserRepository uRepo)
+        {
+            repository = repo;
+            uRepository = uRepo;
+        }
+
+        public IActionResult AccountSettings()
+        {
+            return View();
+        }
+
+        public ViewResult Persons()
+        {
+            var Persons = repository.UserAccount.Persons;
+
+            return View(Persons);
+        }
+
+        /// <summary>
+        /// The vehicle is bound from the request and passed to the form, so query values can
+        /// prefill it.
+        /// </summary>
+        public IActionResult AddNewVehicle(Vehicle vehicle)
+        {
+            return View(vehicle);
+        }
+
+        public ViewResult Vehicles()
+        {
+            var vehicles = repository.UserAccount.Vehicles;
+            
+            return View(vehicles);
+        }
+
+        /// <summary>
+        /// Only POST requests carrying a valid antiforgery token reach this action, so a plain link
+        /// or a cross-site form cannot add a vehicle. The model-bound vehicle is stored through the
+        /// ride repository and echoed back to the confirmation view.
+        /// </summary>
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        public ViewResult VehicleAssigned(Vehicle vehicle)
+        {
+            repository.AddVehicle(vehicle);
+            return View(vehicle);
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Identity;
+
+namespace Shride.Models
+{
+    /// <summary>
+    /// Reads and writes Identity users directly through the context, bypassing UserManager.
+    /// </summary>
+    public class UserRepository : IUserRepository
+    {
+        private UserDbContext context;
+
+        public UserRepository(UserDbContext ctx)
+        {
+            context = ctx;
+        }
+
+        public async Task<IdentityUser> GetUser(string name)
+        {
+            IdentityUser currentUser = await context.Users.FindAsync(name);
+
+            return currentUser;
+        }
+
+        /// <summary>
+        /// Adds a user only when GetUser returns null; the user is stored without a password.
+        /// </summary>
+        public async Task CreateUser(User newUser)
+        {
+            IdentityUser user = await GetUser(newUser.Name);
+            if (user == null)
+            {
+                user = new IdentityUser(newUser.Name);
+                await context.Users.AddAsync(user);
+                context.SaveChanges();
+            }
+        }
+    }
+}
