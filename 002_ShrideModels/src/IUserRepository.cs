@@ -17,5 +17,6 @@ namespace Shride.Models
         /// </summary>
         public Task<IdentityUser> GetUser(string name);
         public Task CreateUser(User newUser);
+        public Task DeleteUser(Account account);
     }
 }

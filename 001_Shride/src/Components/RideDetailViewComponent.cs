@@ -5,6 +5,13 @@ namespace Shride.Components
 {
     public partial class RideDetailViewComponent : ViewComponent
     {
+        private IRideRepository repository;
+
+        public RideDetailViewComponent(IRideRepository repo)
+        {
+            repository = repo;
+        }
+
         public IViewComponentResult Invoke(int id)
         {
             if (RideSearchResultsViewComponent.BookingValidation == true)

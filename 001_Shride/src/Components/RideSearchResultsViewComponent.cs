@@ -6,6 +6,13 @@ namespace Shride.Components
 {
     public partial class RideSearchResultsViewComponent : ViewComponent
     {
+        private IRideRepository repository;
+        public static bool BookingValidation;
+
+        public RideSearchResultsViewComponent(IRideRepository repo)
+        {
+            repository = repo;
+        }
 
         public IViewComponentResult Invoke()
         {

@@ -69,8 +69,12 @@ namespace Shride.Controllers
                     // The account is saved only after the Identity user is created.
                     repository.AddAccount(account);
                 }
+                else
+                {
+                    // A refused user is shown the form again.
+                    return View("CreateUser", userInput);
+                }
             }
-            // The account view is returned whether or not creation succeeded.
             return View(account);
         }
 

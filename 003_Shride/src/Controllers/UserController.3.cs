@@ -96,6 +96,14 @@ namespace Shride.Controllers
 
             return View();
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        [ActionName("DeleteAccount")]
+        public async Task<IActionResult> DeleteAccountConfirmed()
+        {
+            await uRepository.DeleteUser(repository.UserAccount);
+            return RedirectToAction("Logout", "Home");
+        }
         public IActionResult UserSearchEvent()
         {
             var eventBundle = repository.SearchEvent();
@@ -103,7 +111,7 @@ namespace Shride.Controllers
         }
         public IActionResult UserSearchRide(string start, string end)
         {
-            if(start != null || end != null)
+            if(start != null && end != null)
             {
                 var startLocation = repository.GetCoordinatesAndLocation(start);
                 var endLocation = repository.GetCoordinatesAndLocation(end);

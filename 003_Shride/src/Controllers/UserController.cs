@@ -1,6 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using Shride.Models;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.Extensions.Configuration;
 
 namespace Shride.Controllers
 {
@@ -9,10 +10,12 @@ namespace Shride.Controllers
     {
         private IRideRepository repository;
         private IUserRepository uRepository;
-        public UserController(IRideRepository repo, IUserRepository uRepo)
+        private IConfiguration configuration;
+        public UserController(IRideRepository repo, IUserRepository uRepo, IConfiguration config)
         {
             repository = repo;
             uRepository = uRepo;
+            configuration = config;
         }
 
         public IActionResult AccountSettings()

@@ -5,6 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using System.Collections.ObjectModel;
 using System.Net;
 using Newtonsoft.Json;
+using Microsoft.Extensions.Configuration;
 
 namespace Shride.Models
 {
@@ -12,11 +13,13 @@ namespace Shride.Models
     {
         private RideDbContext context;
         private IHttpContextAccessor contextAccessor;
+        private IConfiguration configuration;
 
-        public RideRepository(RideDbContext ctx, IHttpContextAccessor acc)
+        public RideRepository(RideDbContext ctx, IHttpContextAccessor acc, IConfiguration config)
         {
             context = ctx;
             contextAccessor = acc;
+            configuration = config;
         }
 
         /// <summary>
@@ -201,7 +204,7 @@ namespace Shride.Models
             WebClient webClient = new WebClient();
             webClient.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
             webClient.Headers.Add("Referer", "http://www.microsoft.com");
-            string response = webClient.DownloadString("https://nominatim.openstreetmap.org/search.php?q=" + searchQuery + "&format=jsonv2");
+            string response = webClient.DownloadString(configuration["MapSearchUrl"] + "/search.php?q=" + searchQuery + "&format=jsonv2");
 
             dynamic searchedLocations = JsonConvert.DeserializeObject(response);
             // An empty JSON array means the map search found no place, so the caller gets null;

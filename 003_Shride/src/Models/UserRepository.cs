@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Identity;
 
@@ -35,6 +36,16 @@ namespace Shride.Models
                 await context.Users.AddAsync(user);
                 context.SaveChanges();
             }
+        }
+
+        /// <summary>
+        /// Removes the Identity user whose name is the account's.
+        /// </summary>
+        public async Task DeleteUser(Account account)
+        {
+            IdentityUser user = context.Users.Where(u => u.UserName == account.Name).First();
+            context.Users.Remove(user);
+            await context.SaveChangesAsync();
         }
     }
 }

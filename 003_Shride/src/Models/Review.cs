@@ -1,0 +1,7 @@
+namespace Shride.Models
+{
+    public class Review
+    {
+        public int ReviewId { get; set; }
+    }
+}

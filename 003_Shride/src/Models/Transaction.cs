@@ -1,0 +1,7 @@
+namespace Shride.Models
+{
+    public class Transaction
+    {
+        public int TransactionId { get; set; }
+    }
+}
