@@ -62,9 +62,11 @@ namespace Shride.Tests
 
             HttpResponseMessage wrongPassword = await client.Submit("/Home/Login", "/Home/Login", ("Name", "bertil"), ("Password", "Fel12345"));
             HttpResponseMessage unknownName = await client.Submit("/Home/Login", "/Home/Login", ("Name", "okand"), ("Password", "Hemligt1"));
+            HttpResponseMessage emptyName = await client.Submit("/Home/Login", "/Home/Login", ("Name", ""), ("Password", "Hemligt1"));
 
             Assert.Contains("Incorrect", await wrongPassword.Text());
             Assert.Contains("Incorrect", await unknownName.Text());
+            Assert.Contains("Incorrect", await emptyName.Text());
         }
 
         [Fact]

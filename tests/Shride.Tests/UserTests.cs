@@ -35,8 +35,10 @@ namespace Shride.Tests
             HttpClient other = await shride.SignedIn("gustav");
 
             await client.Submit("/User/CreatePerson", "/User/PersonAssigned", ("FirstName", "Fia"), ("LastName", "Lund"), ("BirthDate", "1990-05-01"));
+            await client.GetAsync("/User/PersonAssigned?FirstName=Via&LastName=Lank");
 
             Assert.Contains("Fia Lund, 1990-05-01", await client.Page("/User/Persons"));
+            Assert.DoesNotContain("Via Lank", await client.Page("/User/Persons"));
             Assert.DoesNotContain("Fia Lund", await other.Page("/User/Persons"));
         }
 
@@ -60,6 +62,7 @@ namespace Shride.Tests
         {
             HttpClient client = await shride.SignedIn("erik");
 
+            Assert.Equal("/User/CreateEvent", (await client.Submit("/User/CreateEvent", "/User/CreatedEvent", ("locationName", "Ingenstans"))).Path());
             Assert.Contains("Kunde ej hitta plats, försök igen.", await client.Page("/User/CreateEvent?userSearchQuery=Atlantis"));
             HttpResponseMessage created = await client.Submit("/User/CreateEvent?userSearchQuery=Slite", "/User/CreatedEvent",
                 ("locationName", "Slite, Gotland, Sverige"));
@@ -73,8 +76,16 @@ namespace Shride.Tests
         public async Task RideIsCreatedThroughAllSteps()
         {
             HttpClient client = await shride.SignedIn("david");
+            HttpClient other = await shride.SignedIn("olle");
+            await other.Submit("/User/CreatePerson", "/User/PersonAssigned", ("FirstName", "Olle"), ("LastName", "Annan"), ("BirthDate", "1970-01-02"));
             await client.Submit("/User/CreatePerson", "/User/PersonAssigned", ("FirstName", "David"), ("LastName", "Berg"), ("BirthDate", "1980-01-02"));
+            Assert.Equal("/User/CreateRide", (await client.GetAsync("/User/CreatedRide")).Path());
+            string chosen = "startLat=57.6394&startLon=18.2948&confirmStart=Visby&endLat=57.7072&endLon=18.8067&confirmEnd=Slite";
+            Assert.Contains("name=\"seats\" value=\"2\"", await client.Page("/User/CreateRide?seats=2&" + chosen));
             await client.Submit("/User/AddNewVehicle", "/User/VehicleAssigned", ("RegNr", "GOT123"), ("Seats", "4"));
+            (int vehicle, int otherPerson) = shride.Query(context => (context.Vehicles.Single(v => v.RegNr == "GOT123").VehicleId,
+                context.Persons.Single(p => p.FirstName == "Olle").PersonId));
+            await client.GetAsync($"/User/CreateRide?confirm=true&{chosen}&vehicleId={vehicle}&personId={otherPerson}&seats=4&departure=2026-12-20T08:30");
 
             string page = await client.Page(Link(await client.Page("/User/CreateRide?userSearchQuery=Visby"), "Välj som start"));
             page = await client.Page("/User/CreateRide?" + Query(page, ("userSearchQuery", "Slite")));
@@ -87,6 +98,7 @@ namespace Shride.Tests
 
             Assert.Contains("Från Visby, Gotland, Sverige till Slite, Gotland, Sverige", created);
             Assert.Contains("3 lediga platser. Förare: David Berg. Fordon: GOT123.", created);
+            await client.GetAsync("/User/CreatedRide");
             Ride ride = shride.Query(context => context.Rides.Include(r => r.Vehicle).Include(r => r.Persons).Single(r => r.Vehicle.RegNr == "GOT123"));
             Assert.Equal(("Visby, Gotland, Sverige", "Slite, Gotland, Sverige", 3), (ride.Start, ride.End, ride.Seats));
             Assert.Equal("David", ride.Persons.Single().FirstName);

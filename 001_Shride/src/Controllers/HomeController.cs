@@ -8,6 +8,7 @@ using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using System.Security.Principal;
+using Microsoft.AspNetCore.Identity;
 
 namespace Shride.Controllers
 {
@@ -63,7 +64,8 @@ namespace Shride.Controllers
             if (ModelState.IsValid)
             {
                 var userCheck = await this.userRepository.GetUser(user.Name);
-                if (user != null && userCheck != null)
+                if (user != null && userCheck != null && userCheck.PasswordHash != null && user.Password != null
+                    && new PasswordHasher<IdentityUser>().VerifyHashedPassword(userCheck, userCheck.PasswordHash, user.Password) != PasswordVerificationResult.Failed)
                 {
                     var claims = new List<Claim>
                     {
@@ -86,7 +88,7 @@ namespace Shride.Controllers
         public async Task<IActionResult> Logout(string returnUrl = "/")
         {
             await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
-            return Redirect(returnUrl);
+            return LocalRedirect(Url.IsLocalUrl(returnUrl) ? returnUrl : "/");
         }
 
         [AllowAnonymous]

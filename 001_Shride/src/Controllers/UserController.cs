@@ -49,7 +49,7 @@ namespace Shride.Controllers
                 EditModelState(ModelState, ref startLat, ref startLon, ref endLat, ref endLon);
                 return View(new Ride() { BundleArray = bundleArray, StartLocation = confirmStart, StartLat = Convert.ToDouble(startLat), StartLon = Convert.ToDouble(startLon), EndLocation = confirmEnd, EndLat = Convert.ToDouble(endLat), EndLon = Convert.ToDouble(endLon), VehicleId=vehicleId, RideOwnerId=personId, Departure=departure, Seats=seats });
             }
-            if (userSearchQuery!= null)
+            if (userSearchQuery!= null && userSearchQuery.Contains(','))
             {
                 bundleArray[0] = this.repository.GetCoordinatesAndLocation(userSearchQuery.Split(',')[0]);
                 bundleArray[1]= this.repository.GetCoordinatesAndLocation(userSearchQuery.Split(',')[1]);
@@ -108,6 +108,8 @@ namespace Shride.Controllers
            this.repository.UserAccount = this.repository.Accounts.FirstOrDefault(a => a.AccountIdentityId == userId);
             return View(this.repository.UserAccount);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public IActionResult DeleteAccount()
         {
             

@@ -96,7 +96,7 @@ namespace Shride.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Login(User user)
         {
-            var currentUser = await userManager.FindByNameAsync(user.Name);
+            var currentUser = user.Name == null ? null : await userManager.FindByNameAsync(user.Name);
                 if (currentUser != null)
                 {
                     if (ModelState.IsValid)

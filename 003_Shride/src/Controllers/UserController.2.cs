@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Net;
 
 namespace Shride.Controllers
@@ -15,10 +16,10 @@ namespace Shride.Controllers
             if (confirm == true)
             {
                 Ride ride = new Ride();
-                ride.StartLat = double.Parse(startLat.Replace('.', ','));
-                ride.StartLng = double.Parse(startLon.Replace('.', ','));
-                ride.EndLat = double.Parse(endLat.Replace('.', ','));
-                ride.EndLng = double.Parse(endLon.Replace('.', ','));
+                ride.StartLat = double.Parse(startLat.Replace('.', ','), CultureInfo.GetCultureInfo("sv-SE"));
+                ride.StartLng = double.Parse(startLon.Replace('.', ','), CultureInfo.GetCultureInfo("sv-SE"));
+                ride.EndLat = double.Parse(endLat.Replace('.', ','), CultureInfo.GetCultureInfo("sv-SE"));
+                ride.EndLng = double.Parse(endLon.Replace('.', ','), CultureInfo.GetCultureInfo("sv-SE"));
                 ride.Departure = departure;
                 ride.Seats = seats;
 
@@ -58,7 +59,7 @@ namespace Shride.Controllers
 
                 if (ViewBag.seats == null)
                 {
-                    seats = ViewBag.ListOfVehicles[0].Seats;
+                    seats = seats == 0 && ViewBag.ListOfVehicles.Count > 0 ? ViewBag.ListOfVehicles[0].Seats : seats;
                     ViewBag.seats = seats;
                 }
 
@@ -76,7 +77,7 @@ namespace Shride.Controllers
                     ViewBag.userSearchQuery = userSearchQuery;
                 }
 
-                WebClient client = new WebClient();
+                using WebClient client = new WebClient();
                 client.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
                 client.Headers.Add("Referer", "http://www.microsoft.com");
 
@@ -107,7 +108,7 @@ namespace Shride.Controllers
 
                 if (ViewBag.confirmStart != null && ViewBag.confirmEnd != null && ViewBag.confirmStart != ViewBag.confirmEnd)
                 {
-                    WebClient wc = new WebClient();
+                    using WebClient wc = new WebClient();
                     wc.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
                     wc.Headers.Add("Referer", "http://www.microsoft.com");
 #pragma warning disable CA1416

@@ -16,6 +16,10 @@ namespace Shride.Controllers
         public IActionResult CreatedRide(Ride ride)
         {
             ride = HttpContext.Session.GetJson<Ride>("r");
+            if (ride == null)
+            {
+                return RedirectToAction("CreateRide");
+            }
             int personId = HttpContext.Session.GetJson<int>("p");
             int vehicleId = HttpContext.Session.GetJson<int>("v");
 
@@ -26,11 +30,12 @@ namespace Shride.Controllers
             ride.End = ViewBag.end;
             
 
-            repository.AddRide(ride, vehicleId);
             Booking booking = new Booking();
-            booking.Person = repository.Persons.Where(person => person.PersonId == personId).First();
+            booking.Person = repository.UserAccount.Persons.Where(person => person.PersonId == personId).First();
+            repository.AddRide(ride, vehicleId);
             booking.Ride = ride;
             repository.BookRide(booking);
+            HttpContext.Session.Remove("r");
 
             ViewBag.driver = booking.Person.FirstName + " " + booking.Person.LastName;
             ViewBag.vehicle = booking.Ride.Vehicle.RegNr;
@@ -61,6 +66,10 @@ namespace Shride.Controllers
         public IActionResult CreatedEvent(Event e, string locationName)
         {
             e = HttpContext.Session.GetJson<Event>("ev");
+            if (e == null)
+            {
+                return RedirectToAction("CreateEvent");
+            }
             e.AccountId = repository.UserAccount.AccountId;
             repository.AddEvent(e);
 
@@ -72,6 +81,8 @@ namespace Shride.Controllers
             person.BirthDate = DateTime.Today;
             return View(person);
         }
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ViewResult PersonAssigned(Person person)
         {
             if (person != null)
@@ -83,7 +94,7 @@ namespace Shride.Controllers
         }
         public async Task<IActionResult> DashboardAsync()
         {
-            var currentUser = await uRepository.GetUser(User.FindFirstValue(ClaimTypes.NameIdentifier));
+            var currentUser = await uRepository.GetUser(User.Identity.Name);
 
             var user = new User();
             user.UserName = currentUser.UserName;

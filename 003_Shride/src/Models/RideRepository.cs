@@ -80,7 +80,9 @@ namespace Shride.Models
         public IQueryable<Ride> FoundRides(double startLat, double endLat, double startLng, double endLng, DateTime departure
             , int seats)
         {
-            IQueryable<Ride> ride = Rides.Where(ride => ride.EndLat.Equals(endLat)).Where(ride => ride.EndLng.Equals(endLng));
+            IQueryable<Ride> ride = Rides.Where(ride => ride.EndLat.Equals(endLat)).Where(ride => ride.EndLng.Equals(endLng))
+                .Where(ride => ride.StartLat.Equals(startLat)).Where(ride => ride.StartLng.Equals(startLng))
+                .Where(ride => ride.Departure >= departure).Where(ride => ride.Seats >= seats);
             return ride;
         }
 
@@ -152,7 +154,8 @@ namespace Shride.Models
         }
 
         /// <summary>
-        /// Removes the link from both sides so the in-memory graph matches what is saved.
+        /// Removes the link from both sides so the in-memory graph matches what is saved, and gives
+        /// back the seat taken at booking.
         /// </summary>
         public void CancelRide(Ride ride, Person person)
         {
@@ -160,6 +163,7 @@ namespace Shride.Models
             {
                 person.Rides.Remove(ride);
                 ride.Persons.Remove(person);
+                ride.Seats += 1;
             }
             context.SaveChanges();
         }
@@ -201,10 +205,10 @@ namespace Shride.Models
             // as "59.33".
             searchQuery = searchQuery.Replace(',', '.');
             LocationBundle locationBundle = new LocationBundle();
-            WebClient webClient = new WebClient();
+            using WebClient webClient = new WebClient();
             webClient.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
             webClient.Headers.Add("Referer", "http://www.microsoft.com");
-            string response = webClient.DownloadString(configuration["MapSearchUrl"] + "/search.php?q=" + searchQuery + "&format=jsonv2");
+            string response = webClient.DownloadString(configuration["MapSearchUrl"] + "/search.php?q=" + Uri.EscapeDataString(searchQuery) + "&format=jsonv2");
 
             dynamic searchedLocations = JsonConvert.DeserializeObject(response);
             // An empty JSON array means the map search found no place, so the caller gets null;

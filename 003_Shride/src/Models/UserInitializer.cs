@@ -26,32 +26,32 @@ namespace Shride.Models
             if (await uMgr.FindByEmailAsync("test-passenger@mail.example") == null)
             {
                 // The user name given here is the name later matched against Account.Name.
-                IdentityUser user = new IdentityUser("Passenger");
+                IdentityUser user = new IdentityUser("Passenger") { Email = "test-passenger@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord1");
             }
             if (await uMgr.FindByEmailAsync("test-arranger@mail.example") == null)
             {
-                IdentityUser user = new IdentityUser("Arranger");
+                IdentityUser user = new IdentityUser("Arranger") { Email = "test-arranger@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord2");
             }
             if (await uMgr.FindByEmailAsync("rod@mail.example") == null)
             {
-                IdentityUser user = new IdentityUser("rod");
+                IdentityUser user = new IdentityUser("rod") { Email = "rod@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord1");
             }
             if (await uMgr.FindByEmailAsync("orange@mail.example") == null)
             {
-                IdentityUser user = new IdentityUser("orange");
+                IdentityUser user = new IdentityUser("orange") { Email = "orange@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord1");
             }
             if (await uMgr.FindByEmailAsync("yellow@mail.example") == null)
             {
-                IdentityUser user = new IdentityUser("yellow");
+                IdentityUser user = new IdentityUser("yellow") { Email = "yellow@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord1");
             }
             if (await uMgr.FindByEmailAsync("green@mail.example") == null)
             {
-                IdentityUser user = new IdentityUser("green");
+                IdentityUser user = new IdentityUser("green") { Email = "green@mail.example" };
                 await uMgr.CreateAsync(user, "ettStarktLösenord1");
             }
         }

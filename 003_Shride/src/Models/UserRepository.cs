@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
 
 namespace Shride.Models
 {
@@ -19,7 +20,7 @@ namespace Shride.Models
 
         public async Task<IdentityUser> GetUser(string name)
         {
-            IdentityUser currentUser = await context.Users.FindAsync(name);
+            IdentityUser currentUser = await context.Users.FirstOrDefaultAsync(u => u.UserName == name);
 
             return currentUser;
         }
