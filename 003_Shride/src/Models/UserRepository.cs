@@ -44,7 +44,7 @@ namespace Shride.Models
         /// </summary>
         public async Task DeleteUser(Account account)
         {
-            IdentityUser user = context.Users.Where(u => u.UserName == account.Name).First();
+            IdentityUser user = await GetUser(account.Name);
             context.Users.Remove(user);
             await context.SaveChangesAsync();
         }
