@@ -16,18 +16,18 @@ namespace Shride.Controllers
     public class HomeController : Controller
     {
         private IRideRepository repository;
-        private IUserRepository uRepository;
+        private IUserRepository userRepository;
         private UserManager<IdentityUser> userManager;
         private SignInManager<IdentityUser> signInManager;
 
         public HomeController(
         IRideRepository repo, 
-        IUserRepository uRep, 
+        IUserRepository userRepo, 
         UserManager<IdentityUser> uMgr,
         SignInManager<IdentityUser> sMgr)
         {
             repository = repo;
-            uRepository = uRep;
+            userRepository = userRepo;
             userManager = uMgr;
             signInManager = sMgr;
         }
@@ -61,8 +61,8 @@ namespace Shride.Controllers
                 IdentityUser user = new IdentityUser(userInput.Name);
                 // Identity validates the password and rejects a duplicate user name; on failure
                 // nothing else is stored.
-                IdentityResult createdUser = await userManager.CreateAsync(user, userInput.Password);
-                if (createdUser.Succeeded){
+                IdentityResult result = await userManager.CreateAsync(user, userInput.Password);
+                if (result.Succeeded){
                    await userManager.SetEmailAsync(user, userInput.Email);
                    await userManager.SetPhoneNumberAsync(user, userInput.Phone);
 

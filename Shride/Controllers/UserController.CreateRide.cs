@@ -82,10 +82,10 @@ namespace Shride.Controllers
                 client.Headers.Add("Referer", "http://www.microsoft.com");
 
 #pragma warning disable CA1416
-                string s = client.DownloadString(configuration["MapSearchUrl"] + "/search.php?q=" + EscapeQueryValue((string)ViewBag.userSearchQuery) + "&format=jsonv2");
+                string response = client.DownloadString(configuration["MapSearchUrl"] + "/search.php?q=" + EscapeQueryValue((string)ViewBag.userSearchQuery) + "&format=jsonv2");
 #pragma warning restore CA1416
 
-                dynamic results = JsonConvert.DeserializeObject(s);
+                dynamic results = JsonConvert.DeserializeObject(response);
 
                 if (results.ToString() != "[]")
                 {
@@ -112,9 +112,9 @@ namespace Shride.Controllers
                     wc.Headers.Add("user-agent", "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; .NET CLR 1.0.3705;)");
                     wc.Headers.Add("Referer", "http://www.microsoft.com");
 #pragma warning disable CA1416
-                    string w = wc.DownloadString(configuration["MapRoutingUrl"] + "/v2/directions/driving-car?api_key=YOUR_OPENROUTESERVICE_API_KEY&start=" + EscapeQueryValue((string)ViewBag.startLon) + "," + EscapeQueryValue((string)ViewBag.startLat) + "&end=" + EscapeQueryValue((string)ViewBag.endLon) + "," + EscapeQueryValue((string)ViewBag.endLat) + "");
+                    string routeResponse = wc.DownloadString(configuration["MapRoutingUrl"] + "/v2/directions/driving-car?api_key=YOUR_OPENROUTESERVICE_API_KEY&start=" + EscapeQueryValue((string)ViewBag.startLon) + "," + EscapeQueryValue((string)ViewBag.startLat) + "&end=" + EscapeQueryValue((string)ViewBag.endLon) + "," + EscapeQueryValue((string)ViewBag.endLat) + "");
 #pragma warning restore CA1416
-                    dynamic result = JsonConvert.DeserializeObject(w);
+                    dynamic result = JsonConvert.DeserializeObject(routeResponse);
                     ViewBag.distance = (Math.Round((double)(result.features[0].properties.summary.distance / 1000), 1)).ToString() + " km.";
                 }
 

@@ -94,7 +94,7 @@ namespace Shride.Controllers
         }
         public async Task<IActionResult> DashboardAsync()
         {
-            var currentUser = await uRepository.GetUser(User.Identity.Name);
+            var currentUser = await userRepository.GetUser(User.Identity.Name);
 
             var user = new User();
             user.UserName = currentUser.UserName;
@@ -112,7 +112,7 @@ namespace Shride.Controllers
         [ActionName("DeleteAccount")]
         public async Task<IActionResult> DeleteAccountConfirmed()
         {
-            await uRepository.DeleteUser(repository.UserAccount);
+            await userRepository.DeleteUser(repository.UserAccount);
             return RedirectToAction("Logout", "Home");
         }
         public IActionResult UserSearchEvent()

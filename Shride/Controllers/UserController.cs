@@ -9,12 +9,12 @@ namespace Shride.Controllers
     public partial class UserController : Controller
     {
         private IRideRepository repository;
-        private IUserRepository uRepository;
+        private IUserRepository userRepository;
         private IConfiguration configuration;
-        public UserController(IRideRepository repo, IUserRepository uRepo, IConfiguration config)
+        public UserController(IRideRepository repo, IUserRepository userRepo, IConfiguration config)
         {
             repository = repo;
-            uRepository = uRepo;
+            userRepository = userRepo;
             configuration = config;
         }
 

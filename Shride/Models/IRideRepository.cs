@@ -21,7 +21,7 @@ namespace Shride.Models
         public void AddRide(Ride ride, int vehicleId);
         public IQueryable<Ride> SearchRide();
         public Ride GetRide(int id);
-        public void BookRide(Booking bookRide);
+        public void BookRide(Booking booking);
         public void CancelRide(Ride ride, Person person);
         public void Pay(Transaction transaction);
         public void Review(Review review);

@@ -121,24 +121,24 @@ namespace Shride.Models
         /// Both sides of the many-to-many link are set and a seat is taken before one SaveChanges,
         /// so all three changes are saved together.
         /// </summary>
-        public void BookRide(Booking bookRide)
+        public void BookRide(Booking booking)
         {
-            if (bookRide != null)
+            if (booking != null)
             { 
                 // Collections not yet loaded or created are replaced with empty ones so Add cannot
                 // throw.
-                if(bookRide.Person.Rides == null)
+                if(booking.Person.Rides == null)
                 {
-                    bookRide.Person.Rides = new Collection<Ride>();
+                    booking.Person.Rides = new Collection<Ride>();
                 }
-                if (bookRide.Ride.Persons == null)
+                if (booking.Ride.Persons == null)
                 {
-                    bookRide.Ride.Persons = new Collection<Person>();
+                    booking.Ride.Persons = new Collection<Person>();
                 }
-                bookRide.Person.Rides.Add(bookRide.Ride);
-                bookRide.Ride.Persons.Add(bookRide.Person);
+                booking.Person.Rides.Add(booking.Ride);
+                booking.Ride.Persons.Add(booking.Person);
                 // Each booking takes exactly one seat, e.g. Seats 3 becomes 2.
-                bookRide.Ride.Seats -= 1;
+                booking.Ride.Seats -= 1;
             }
             context.SaveChanges();
         }
@@ -174,8 +174,8 @@ namespace Shride.Models
             {
                 // First throws if no vehicle has this id; adding through the vehicle's Rides
                 // collection lets EF set the ride's vehicle key.
-                Vehicle v = this.Vehicles.Where(v => v.VehicleId == vehicleId).First();
-                v.Rides.Add(ride);
+                Vehicle vehicle = this.Vehicles.Where(v => v.VehicleId == vehicleId).First();
+                vehicle.Rides.Add(ride);
                 
             }
             context.SaveChanges();
