@@ -139,15 +139,13 @@ namespace Shride.Controllers
         [AllowAnonymous]
         public IActionResult SearchEvent()
         {
-            IQueryable events = repository.SearchEvent();
-            return View(events);
+            return View(repository.SearchEvent());
         }
 
         [AllowAnonymous]
         public IActionResult SearchRide()
         {
-            IQueryable rides = repository.SearchRide();
-            return View(rides);
+            return View(repository.SearchRide());
         }
     }
 }

@@ -117,19 +117,17 @@ namespace Shride.Controllers
         }
         public IActionResult UserSearchEvent()
         {
-            var eventBundle = repository.SearchEvent();
-            return View(eventBundle);
+            return View(repository.SearchEvent());
         }
         public IActionResult UserSearchRide(string start, string end)
         {
             if(start != null && end != null)
             {
-                var startLocation = repository.GetCoordinatesAndLocation(start);
-                var endLocation = repository.GetCoordinatesAndLocation(end);
+                repository.GetCoordinatesAndLocation(start);
+                repository.GetCoordinatesAndLocation(end);
             }
-            var rideBundle = repository.SearchRide();
 
-            return View(rideBundle);
+            return View(repository.SearchRide());
         }
 
         public ViewResult BookRide(Booking booking, int id)

@@ -25,9 +25,7 @@ namespace Shride.Controllers
 
         public ViewResult Persons()
         {
-            var Persons = repository.UserAccount.Persons;
-
-            return View(Persons);
+            return View(repository.UserAccount.Persons);
         }
 
         /// <summary>
@@ -41,9 +39,7 @@ namespace Shride.Controllers
 
         public ViewResult Vehicles()
         {
-            var vehicles = repository.UserAccount.Vehicles;
-            
-            return View(vehicles);
+            return View(repository.UserAccount.Vehicles);
         }
 
         /// <summary>

@@ -80,10 +80,9 @@ namespace Shride.Models
         public IQueryable<Ride> FoundRides(double startLat, double endLat, double startLng, double endLng, DateTime departure
             , int seats)
         {
-            IQueryable<Ride> ride = Rides.Where(ride => ride.EndLat.Equals(endLat)).Where(ride => ride.EndLng.Equals(endLng))
+            return Rides.Where(ride => ride.EndLat.Equals(endLat)).Where(ride => ride.EndLng.Equals(endLng))
                 .Where(ride => ride.StartLat.Equals(startLat)).Where(ride => ride.StartLng.Equals(startLng))
                 .Where(ride => ride.Departure >= departure).Where(ride => ride.Seats >= seats);
-            return ride;
         }
 
         public void AddPerson(Person person)

@@ -20,9 +20,7 @@ namespace Shride.Models
 
         public async Task<IdentityUser> GetUser(string name)
         {
-            IdentityUser currentUser = await context.Users.FirstOrDefaultAsync(u => u.UserName == name);
-
-            return currentUser;
+            return await context.Users.FirstOrDefaultAsync(u => u.UserName == name);
         }
 
         /// <summary>
